@@ -27,7 +27,10 @@ namespace RemoteASMNative
         private static readonly object Lock = new object();
         private static IntPtr engine;
 
-        static HostProcessor()
+        /// <summary>
+        /// Opens the engine on first use, so that a process that runs no x86 code loads no Unicorn.
+        /// </summary>
+        private static void Open()
         {
             ushort controlWord = 0x037F; // as after FNINIT
             Check(uc_open(4, 4, out engine)); // UC_ARCH_X86, UC_MODE_32
@@ -44,6 +47,10 @@ namespace RemoteASMNative
         {
             lock (Lock)
             {
+                if (engine == IntPtr.Zero)
+                {
+                    Open();
+                }
                 fixed (byte* codeBytes = code, dataBytes = data)
                 fixed (uint* values = registers)
                 {
@@ -71,7 +78,7 @@ namespace RemoteASMNative
         }
 
         /// <summary>
-        /// Releases the engine; a second call does nothing.
+        /// Releases the engine; a second call, or one before any run, does nothing.
         /// </summary>
         internal static void Close()
         {

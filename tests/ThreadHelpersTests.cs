@@ -24,7 +24,7 @@ public unsafe class ThreadHelpersTests
             }
         });
         worker.Start();
-        Thread.Sleep(100);
+        SpinWait.SpinUntil(() => Volatile.Read(ref id) != 0 && Interlocked.Read(ref count) > 1_000_000);
         uint* ids = stackalloc uint[] { id, uint.MaxValue }; // the second names no thread
 
         // A collection could not finish while the worker is stopped, so none may start meanwhile.
