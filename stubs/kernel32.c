@@ -37,8 +37,9 @@ static struct thread_state *find(int tid, int claim)
         if (found == 0 && claim)
         {
             __atomic_store_n(&threads[i].tid, tid, __ATOMIC_SEQ_CST);
+            return &threads[i];
         }
-        if (found == tid || (found == 0 && claim))
+        if (found == tid)
         {
             return &threads[i];
         }
