@@ -542,22 +542,22 @@ namespace RemoteASMNative
 
         internal static void Convert64To80Internal(double* value, void* outValue)
         {
-            X87(null, outValue, 10, value, 8, [0xDD, 0x46, 0x10, 0xDB, 0x3E]); // fld qword [esi+16]; fstp tbyte [esi]
+            Fld64Internal(null, value, outValue);
         }
 
         internal static void Convert32To80Internal(float* value, void* outValue)
         {
-            X87(null, outValue, 10, value, 4, [0xD9, 0x46, 0x10, 0xDB, 0x3E]); // fld dword [esi+16]; fstp tbyte [esi]
+            Fld32Internal(null, value, outValue);
         }
 
         internal static void Convert80To64Internal(void* value, double* outValue)
         {
-            X87(null, outValue, 8, value, 10, [0xDB, 0x6E, 0x10, 0xDD, 0x1E]); // fld tbyte [esi+16]; fstp qword [esi]
+            Fst64Internal(null, value, outValue);
         }
 
         internal static void Convert80To32Internal(void* value, float* outValue)
         {
-            X87(null, outValue, 4, value, 10, [0xDB, 0x6E, 0x10, 0xD9, 0x1E]); // fld tbyte [esi+16]; fstp dword [esi]
+            Fst32Internal(null, value, outValue);
         }
 
         internal static void Fst32Internal(ushort* sw, void* value, float* outValue)
