@@ -31,7 +31,7 @@ static void futex(unsigned *word, int op, unsigned value)
 
 static struct thread_state *find(int tid, int claim)
 {
-    for (int i = 0; i < 1024; i++)
+    for (size_t i = 0; i < sizeof threads / sizeof *threads; i++)
     {
         int found = __atomic_load_n(&threads[i].tid, __ATOMIC_SEQ_CST);
         if (found == 0 && claim)
